@@ -46,11 +46,12 @@ internal class Launcher
             Process process = Process.Start(startInfo);
             if (check)
             {
+                // Standard error is read alongside standard output, so neither pipe can fill and stall the check.
+                var error = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 Directory.CreateDirectory(logDirectory);
-                File.WriteAllText(Path.Combine(logDirectory, "portable-runtime-check.txt"), output + error);
+                File.WriteAllText(Path.Combine(logDirectory, "portable-runtime-check.txt"), output + error.Result);
                 return process.ExitCode;
             }
             // The client keeps running on its own; the starter does not wait for it.

@@ -17,14 +17,14 @@ report() { if eval "$2"; then echo "PASS $1"; ((passed++)); else echo "FAIL $1";
 
 lay_out portable_check.py <<'PY'
 import os, sys
-print("out line"); print("err line", file=sys.stderr)
+print("out line"); print("err line" * 20000, file=sys.stderr)
 print(sys.flags.isolated, os.getcwd(), os.environ.get("PYTHONPATH"), file=open("seen", "w"))
 sys.exit(3)
 PY
 data=$(mktemp -d)
-PYTHONPATH=/elsewhere LOCALAPPDATA=$data mono "$dir/DalbeVan-Mail.exe" --check-runtime; code=$?
+PYTHONPATH=/elsewhere LOCALAPPDATA=$data timeout 60 mono "$dir/DalbeVan-Mail.exe" --check-runtime; code=$?
 log=$data/MelviNiaMail/portable-runtime-check.txt
-report "check hands on the exit code and logs both streams" \
+report "check hands on the exit code and logs both streams, however long" \
   '[[ $code == 3 && $(cat "$log") == "out line"*"err line"* && $(cat "$dir/app/seen") == "1 $dir/app None" ]]'
 
 lay_out launch_client.py <<'PY'
