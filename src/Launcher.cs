@@ -24,10 +24,9 @@ internal class Launcher
                 throw new Exception("Extract the complete ZIP before opening DalbeVan-Mail.exe.");
             }
 
-            var quote = new string('"', 1);
             // -I runs Python in isolated mode, ignoring PYTHON* variables and the user site
             // directory; the quotes keep a script path with spaces as one argument.
-            ProcessStartInfo startInfo = new ProcessStartInfo(pythonPath, "-I " + quote + scriptPath + quote);
+            ProcessStartInfo startInfo = new ProcessStartInfo(pythonPath, "-I \"" + scriptPath + "\"");
             startInfo.WorkingDirectory = Path.Combine(baseDirectory, "app");
             // Must be false, or the redirection and the environment changes below would not apply.
             startInfo.UseShellExecute = false;
